@@ -131,13 +131,12 @@ namespace ACADIA_Connector_V
         }
  
         /// <summary>
-        /// The window is moved by updating its Canvas.Left and Canvas.Top attached properties by
-        /// the drag offsets.
+        /// The window is moved by updating its Left and Top by the drag offsets.
         /// </summary>
         public void onDragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
         {
-            Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
-            Canvas.SetTop(this, Canvas.GetTop(this) + e.VerticalChange);
+            Left += e.HorizontalChange;
+            Top += e.VerticalChange;
         }
         /*
          * Essa função faz dois trabalhos básicos:
