@@ -206,11 +206,11 @@ namespace ACADIA_Connector_V
                     AcadiaString = AcadiaString.Replace("Á", "A");
                     AcadiaString = AcadiaString.Replace("À", "A");
                     AcadiaString = AcadiaString.Replace("Ã", "A");
-                    AcadiaString = AcadiaString.Replace("Â", "a");
+                    AcadiaString = AcadiaString.Replace("Â", "A");
                     AcadiaString = AcadiaString.Replace("Ã", "a");
-                    AcadiaString = AcadiaString.Replace("é", "E");
-                    AcadiaString = AcadiaString.Replace("è", "E");
-                    AcadiaString = AcadiaString.Replace("ê", "E");
+                    AcadiaString = AcadiaString.Replace("é", "e");
+                    AcadiaString = AcadiaString.Replace("è", "e");
+                    AcadiaString = AcadiaString.Replace("ê", "e");
                     AcadiaString = AcadiaString.Replace("É", "E");
                     AcadiaString = AcadiaString.Replace("È", "E");
                     AcadiaString = AcadiaString.Replace("Ê", "E");
@@ -234,7 +234,7 @@ namespace ACADIA_Connector_V
                     AcadiaString = AcadiaString.Replace("û", "u");
                     AcadiaString = AcadiaString.Replace("Ú", "U");
                     AcadiaString = AcadiaString.Replace("Ù", "U");
-                    AcadiaString = AcadiaString.Replace("Û", "u");
+                    AcadiaString = AcadiaString.Replace("Û", "U");
                 }
                 textoParaExibicao = AcadiaString;
             }
