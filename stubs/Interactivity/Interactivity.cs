@@ -19,6 +19,8 @@ namespace System.Windows.Interactivity
     /// </summary>
     public static class Interaction
     {
+        // Registered under another name than Triggers, so that the XAML loader reaches the
+        // collection through GetTriggers.
         static readonly DependencyProperty TriggersProperty =
             DependencyProperty.RegisterAttached("TriggerCollection", typeof(TriggerCollection), typeof(Interaction));
 
