@@ -74,6 +74,8 @@ namespace ACADIA_Connector_V
         //Direciona o posicionamento do texto 
         public void scrollText(string texto)
         {
+            // Until a first line has been read and formatted there is nothing to scroll.
+            if (texto == null) return;
             // Post-increment compares the old position, so the scroll runs one step past the last
             // character before resetting. Resetting to 4 skips the "DPS=" prefix. For "DPS=ABC
             // \0" (length 10), positions 5 to 9 are shown, then the position resets to 4 and the
@@ -169,12 +171,11 @@ namespace ACADIA_Connector_V
             }
                 
             
-            StreamReader stream = new StreamReader(txtSourceFile.Text, enconding);
             try
             {
-                
+                StreamReader stream = new StreamReader(txtSourceFile.Text, enconding);
                // ReadLine returns null for an empty file. Insert then throws, and the catch below
-               // leaves AcadiaString as "" and textoParaExibicao unchanged.
+               // shows the error, leaves textoParaExibicao unchanged and sends nothing.
                AcadiaString = stream.ReadLine();                  // Le a primeira linha do arquivo ASCII
                 stream.Close();
               
@@ -238,10 +239,12 @@ namespace ACADIA_Connector_V
                 }
                 textoParaExibicao = AcadiaString;
             }
-            catch (Exception )
+            // Caso o arquivo não possa ser lido. Exibe mensagem informando erro e não envia nada!
+            catch (Exception e)
             {
-
-                
+                String messageBoxText = "Ocorreu um erro ao ler o arquivo. O tipo de exceção foi:" + e.ToString();
+                MessageBox.Show(this, messageBoxText, "Erro!", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
             // Esse trecho apenas envia a string formatada para o dispositivo LED
             UdpClient udpClient = new UdpClient();
@@ -262,13 +265,16 @@ namespace ACADIA_Connector_V
                 // The display shows the whole string, prefix included, until the next tick moves
                 // scrollPos onto it.
                 tbVisor.Text = AcadiaString;
-                udpClient.Close();
             }
             // Caso o IP não seja o correto. Exibe mensagem informando erro!
             catch (Exception e)
             {
                 String messageBoxText = "Ocorreu um erro. O tipo de exceção foi:" + e.ToString();
                 MessageBox.Show(this, messageBoxText, "Erro!", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                udpClient.Close();
             }
         }
 
@@ -288,7 +294,7 @@ namespace ACADIA_Connector_V
             openFileDialog.DefaultExt = "*.txt";
             openFileDialog.Title = "Selecione o arquivo com os dados para o ACADIA";
             /*Aqui é adicionado o caminho do arquivo a texto de origem*/
-            if (openFileDialog.ShowDialog().ToString().Equals("OK"))  {
+            if (openFileDialog.ShowDialog().ToString().Equals("True"))  {
                 // Here the chosen path goes to cbArquivoFonte, not to txtSourceFile, which
                 // openSendFile reads.
                 this.cbArquivoFonte.Text = openFileDialog.FileName;
