@@ -55,7 +55,7 @@ namespace ACADIA_Connector_V
             temp = ConfigurationManager.AppSettings.Get("Ip");
             txtIP.Text = temp;
             temp = ConfigurationManager.AppSettings.Get("Port");
-            txtIP_Copy.Text = temp;
+            txtPort.Text = temp;
             temp = ConfigurationManager.AppSettings.Get("SourceFile");
             txtSourceFile.Text = temp;
             temp = ConfigurationManager.AppSettings.Get("Codificacao");
@@ -118,7 +118,7 @@ namespace ACADIA_Connector_V
                     // Each key must already exist in the app config file, otherwise the indexer
                     // returns null and the assignment throws.
                     configuracao.AppSettings.Settings["Ip"].Value = txtIP.Text;
-                    configuracao.AppSettings.Settings["Port"].Value = txtIP_Copy.Text;
+                    configuracao.AppSettings.Settings["Port"].Value = txtPort.Text;
                     configuracao.AppSettings.Settings["SourceFile"].Value = txtSourceFile.Text;
                     configuracao.AppSettings.Settings["Codificacao"].Value = cbCodificacao.Text;
                     configuracao.AppSettings.Settings["CaixaAlta"].Value = cbCaixaAlta.IsChecked.ToString();
@@ -254,9 +254,9 @@ namespace ACADIA_Connector_V
             {
         
 
-                // The port comes from txtIP_Copy. A non-numeric port makes int.Parse throw, and
+                // The port comes from txtPort. A non-numeric port makes int.Parse throw, and
                 // the catch below reports it.
-                udpClient.Connect(this.txtIP.Text,int.Parse(this.txtIP_Copy.Text));             // IP e porta do dispositivo de LED informados na tela
+                udpClient.Connect(this.txtIP.Text,int.Parse(this.txtPort.Text));             // IP e porta do dispositivo de LED informados na tela
                 /*Converte a string para Byte*/
                 Byte[] senddata = System.Text.Encoding.ASCII.GetBytes(AcadiaString);
                 // Encoding.ASCII replaces every non-ASCII character with '?'. Accents that are not
@@ -337,7 +337,7 @@ namespace ACADIA_Connector_V
                     break;
                 case 2:
                     configuracao.AppSettings.Settings["Ip"].Value = txtIP.Text;
-                    configuracao.AppSettings.Settings["Port"].Value = txtIP_Copy.Text;
+                    configuracao.AppSettings.Settings["Port"].Value = txtPort.Text;
                     configuracao.AppSettings.Settings["SourceFile"].Value = txtSourceFile.Text;
                     configuracao.AppSettings.Settings["Codificacao"].Value = cbCodificacao.Text;
                     configuracao.AppSettings.Settings["CaixaAlta"].Value = cbCaixaAlta.IsChecked.ToString();
