@@ -15,7 +15,7 @@ namespace ACADIA_Connector_V
     /// Holds one static one-second DispatcherTimer that drives scrolling and periodic resending on
     /// the UI thread.
     /// </summary>
-    public static class TimerExample
+    public static class ScrollTimer
     {
         static DispatcherTimer _timer = new DispatcherTimer();
 
@@ -112,7 +112,7 @@ namespace ACADIA_Connector_V
                     tbVisor.TextAlignment = TextAlignment.Left;
                     // Start attaches the tick handler on each call. Here it runs only once,
                     // because estado passes 1 only once.
-                    TimerExample.Start();
+                    ScrollTimer.Start();
                     break;
                 case 2:
                     // Each key must already exist in the app config file, otherwise the indexer
@@ -333,7 +333,7 @@ namespace ACADIA_Connector_V
                     btnPowerON.Visibility = Visibility.Visible;
                     openSendFile();
                     tbVisor.TextAlignment = TextAlignment.Left;
-                    TimerExample.Start();
+                    ScrollTimer.Start();
                     break;
                 case 2:
                     configuracao.AppSettings.Settings["Ip"].Value = txtIP.Text;
