@@ -51,23 +51,15 @@ namespace ACADIA_Connector_V
             // This static reference is what the timer handler uses to reach the window.
             MainWindow.AppWindow = this;
 
-            string temp;
-            temp = ConfigurationManager.AppSettings.Get("Ip");
-            txtIP.Text = temp;
-            temp = ConfigurationManager.AppSettings.Get("Port");
-            txtPort.Text = temp;
-            temp = ConfigurationManager.AppSettings.Get("SourceFile");
-            txtSourceFile.Text = temp;
-            temp = ConfigurationManager.AppSettings.Get("Codificacao");
-            cbCodificacao.Text = temp;
-            temp = ConfigurationManager.AppSettings.Get("Fabricante");
-            cbArquivoFonte.Text = temp;
-            temp = ConfigurationManager.AppSettings.Get("CaixaAlta");
+            txtIP.Text = ConfigurationManager.AppSettings.Get("Ip");
+            txtPort.Text = ConfigurationManager.AppSettings.Get("Port");
+            txtSourceFile.Text = ConfigurationManager.AppSettings.Get("SourceFile");
+            cbCodificacao.Text = ConfigurationManager.AppSettings.Get("Codificacao");
+            cbArquivoFonte.Text = ConfigurationManager.AppSettings.Get("Fabricante");
             // The setting is stored as bool.ToString(), so only the exact text "True" turns the
             // box on.
-            cbCaixaAlta.IsChecked = (temp == "True") ? true : false;
-            temp = ConfigurationManager.AppSettings.Get("RemoveAcentos");
-            cbRemoveAcentos.IsChecked = (temp == "True") ? true : false;
+            cbCaixaAlta.IsChecked = ConfigurationManager.AppSettings.Get("CaixaAlta") == "True";
+            cbRemoveAcentos.IsChecked = ConfigurationManager.AppSettings.Get("RemoveAcentos") == "True";
 
 
         }
